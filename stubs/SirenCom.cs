@@ -1,12 +1,13 @@
 // A stand-in for siren.SirenCom, the COM class of the analysis engine: the engine is a separate
 // unmanaged program that these machines lack. It keeps the model and its time histories in
-// memory and does the engine's work in a small, plain way. README.md gives its file formats.
+// memory, with the results of the last analysis, and does the engine's work in a small, plain way. README.md gives its file formats.
 // Statuses: 0 for success, a negative number for failure.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using MathNet.Numerics.LinearAlgebra;
 using static System.FormattableString;
 
 namespace siren
@@ -17,6 +18,10 @@ namespace siren
         // I and J are indices into m_nodes.
         private class Element { public int Number, I, J; public double Stiffness, Damping; }
         private class History { public string Name; public List<double> Time = new List<double>(), Value = new List<double>(); }
+        // The response to one history at every step: Node[quantity][node][step] for the quantities
+        // below, and Ele[0 stress, 1 strain][element][step].
+        private class Response { public double Step; public double[] Time, Ground; public double[][][] Node, Ele; }
+        private const int Disp = 0, RelDisp = 1, Vel = 2, Acc = 3;
 
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         private List<Node> m_nodes;            // null when no model is open
@@ -24,6 +29,10 @@ namespace siren
         private int m_outputSteps;
         private string m_path;
         private List<History> m_hists = new List<History>();
+        private Response m_last;               // the last analysis
+        // The value of largest magnitude and its time, [quantity][node or element], across every
+        // analysis since the model was opened; null before the first.
+        private (double Time, double Value)[][] m_nodeMax, m_eleMax;
 
         #region Model file
         public int Open(string path)
@@ -80,22 +89,22 @@ namespace siren
 
         public int Save()
         {
-            return Write(m_path);
+            return Write(m_path, false);
         }
 
         public int SaveAs(string path)
         {
-            int status = Write(path);
+            int status = Write(path, false);
             if (status == 0) m_path = path;
             return status;
         }
 
         public int SaveWithResults()
         {
-            return -1;
+            return Write(m_path, true);
         }
 
-        private int Write(string path)
+        private int Write(string path, bool results)
         {
             if (m_nodes == null) return -1;
             var lines = new List<string>();
@@ -107,6 +116,12 @@ namespace siren
             {
                 lines.Add("history " + h.Name);
                 lines.AddRange(h.Time.Select((t, p) => Invariant($"{t} {h.Value[p]}")));
+            }
+            for (int s = 0; results && m_last != null && s < m_last.Time.Length; s += m_outputSteps)
+            {
+                double[][][] q = m_last.Node;
+                lines.AddRange(m_nodes.Select((n, i) => Invariant(
+                    $"result {n.Number} {m_last.Time[s]} {q[Disp][i][s]} {q[RelDisp][i][s]} {q[Vel][i][s]} {q[Acc][i][s]}")));
             }
             try
             {
@@ -127,6 +142,8 @@ namespace siren
             m_elements = null;
             m_path = null;
             m_hists = new List<History>();
+            m_last = null;
+            m_nodeMax = m_eleMax = null;
             return status;
         }
 
@@ -211,22 +228,177 @@ namespace siren
         #endregion
 
         #region Analysis and results
-        public int Analyse(short hist) { return -1; }
-        public int GetResTimeStep(out double step) { step = 0; return -1; }
-        public int GetNumResPoints(short hist) { return -1; }
-        public double GetResTimePoint(int point) { return -1; }
-        public int GetNodeTimeDisp(short node, int point, out double value) { value = 0; return -1; }
-        public int GetNodeTimeRDisp(short node, int point, out double value) { value = 0; return -1; }
-        public int GetNodeTimeVel(short node, int point, out double value) { value = 0; return -1; }
-        public int GetNodeTimeAcc(short node, int point, out double value) { value = 0; return -1; }
-        public double GetEleTimeStress(short elem, short point, out double value) { value = 0; return 0; }
-        public double GetEleTimeStrain(short elem, short point, out double value) { value = 0; return 0; }
-        public int GetMaxNodeDisp(short node, out double time, out double value) { time = value = 0; return -1; }
-        public int GetMaxNodeRDisp(short node, out double time, out double value) { time = value = 0; return -1; }
-        public int GetMaxNodeVel(short node, out double time, out double value) { time = value = 0; return -1; }
-        public int GetMaxNodeAcc(short node, out double time, out double value) { time = value = 0; return -1; }
-        public int GetMaxEleStress(short elem, out double time, out double value, out double level) { time = value = level = 0; return -1; }
-        public int GetMaxEleStrain(short elem, out double time, out double value, out double level) { time = value = level = 0; return -1; }
+        public int Analyse(short hist)
+        {
+            History h = Hist(hist);
+            if (m_nodes == null || h == null) return -1;
+            m_last = Integrate(h);
+            m_nodeMax = Track(m_nodeMax, m_last.Node, m_last.Time);
+            m_eleMax = Track(m_eleMax, m_last.Ele, m_last.Time);
+            return 0;
+        }
+
+        public int GetResTimeStep(out double step)
+        {
+            step = m_last == null ? 0 : m_last.Step;
+            return m_last == null ? -1 : 0;
+        }
+
+        public int GetNumResPoints(short hist)
+        {
+            History h = Hist(hist);
+            return m_nodes == null || h == null ? -1 : (h.Time.Count - 1) / m_outputSteps + 1;
+        }
+
+        public double GetResTimePoint(int point)
+        {
+            int s = ResStep(point);
+            return s < 0 ? -1 : m_last.Time[s];
+        }
+
+        public int GetNodeTimeDisp(short node, int point, out double value) { return NodeResult(Disp, node, point, out value); }
+        public int GetNodeTimeRDisp(short node, int point, out double value) { return NodeResult(RelDisp, node, point, out value); }
+        public int GetNodeTimeVel(short node, int point, out double value) { return NodeResult(Vel, node, point, out value); }
+        public int GetNodeTimeAcc(short node, int point, out double value) { return NodeResult(Acc, node, point, out value); }
+        public double GetEleTimeStress(short elem, short point, out double value) { return value = EleResult(0, elem, point); }
+        public double GetEleTimeStrain(short elem, short point, out double value) { return value = EleResult(1, elem, point); }
+        public int GetMaxNodeDisp(short node, out double time, out double value) { return NodeMax(Disp, node, out time, out value); }
+        public int GetMaxNodeRDisp(short node, out double time, out double value) { return NodeMax(RelDisp, node, out time, out value); }
+        public int GetMaxNodeVel(short node, out double time, out double value) { return NodeMax(Vel, node, out time, out value); }
+        public int GetMaxNodeAcc(short node, out double time, out double value) { return NodeMax(Acc, node, out time, out value); }
+        public int GetMaxEleStress(short elem, out double time, out double value, out double level) { return EleMax(0, elem, out time, out value, out level); }
+        public int GetMaxEleStrain(short elem, out double time, out double value, out double level) { return EleMax(1, elem, out time, out value, out level); }
+
+        // The step of output point (from 1) of the last analysis, or -1.
+        private int ResStep(int point)
+        {
+            int s = (point - 1) * m_outputSteps;
+            return m_last == null || point < 1 || s >= m_last.Time.Length ? -1 : s;
+        }
+
+        private int NodeResult(int q, short node, int point, out double value)
+        {
+            int i = FindNode(node), s = ResStep(point);
+            value = i < 0 || s < 0 ? 0 : m_last.Node[q][i][s];
+            return i < 0 || s < 0 ? -1 : 0;
+        }
+
+        private double EleResult(int q, short elem, int point)
+        {
+            int e = FindElement(elem), s = ResStep(point);
+            return e < 0 || s < 0 ? 0 : m_last.Ele[q][e][s];
+        }
+
+        private int NodeMax(int q, short node, out double time, out double value)
+        {
+            int i = m_nodeMax == null ? -1 : FindNode(node);
+            (time, value) = i < 0 ? (0, 0) : m_nodeMax[q][i];
+            return i < 0 ? -1 : 0;
+        }
+
+        // level is the level of the element's lower node.
+        private int EleMax(int q, short elem, out double time, out double value, out double level)
+        {
+            int e = m_eleMax == null ? -1 : FindElement(elem);
+            (time, value) = e < 0 ? (0, 0) : m_eleMax[q][e];
+            level = 0;
+            if (e < 0) return -1;
+            Element el = m_elements[e];
+            level = Level(m_nodes[el.I].Z < m_nodes[el.J].Z ? el.I : el.J);
+            return 0;
+        }
+
+        private static (double Time, double Value)[][] Track((double Time, double Value)[][] max, double[][][] q, double[] time)
+        {
+            max ??= q.Select(items => new (double Time, double Value)[items.Length]).ToArray();
+            for (int j = 0; j < q.Length; j++)
+                for (int i = 0; i < q[j].Length; i++)
+                    for (int s = 0; s < time.Length; s++)
+                        if (Math.Abs(q[j][i][s]) > Math.Abs(max[j][i].Value)) max[j][i] = (time[s], q[j][i][s]);
+            return max;
+        }
+
+        // The model's response to a history of ground accelerations, at the history's first time
+        // step. The ground's velocity and displacement are the running integrals of its
+        // acceleration (trapezoid rule, from rest); nodes at Z = 0 move with the ground.
+        private Response Integrate(History h)
+        {
+            int n = h.Time.Count, nn = m_nodes.Count, nf = 0;
+            double dt = h.Time[1] - h.Time[0];
+            double[] ag = h.Value.ToArray(), vg = new double[n], dg = new double[n];
+            for (int s = 1; s < n; s++)
+            {
+                vg[s] = vg[s - 1] + dt * (ag[s - 1] + ag[s]) / 2;
+                dg[s] = dg[s - 1] + dt * (vg[s - 1] + vg[s]) / 2;
+            }
+            int[] dof = m_nodes.Select(node => node.Z == 0 ? -1 : nf++).ToArray();
+            var m = new double[nf];
+            var k = new double[nf, nf];
+            var c = new double[nf, nf];
+            for (int i = 0; i < nn; i++)
+                if (dof[i] >= 0) m[dof[i]] = m_nodes[i].Mass;
+            foreach (Element e in m_elements)
+                foreach ((int a, int b) in new[] { (e.I, e.J), (e.J, e.I) })
+                {
+                    if (dof[a] < 0) continue;
+                    k[dof[a], dof[a]] += e.Stiffness;
+                    c[dof[a], dof[a]] += e.Damping;
+                    if (dof[b] < 0) continue;
+                    k[dof[a], dof[b]] -= e.Stiffness;
+                    c[dof[a], dof[b]] -= e.Damping;
+                }
+            double[][][] rel = Newmark(m, c, k, ag, dt);
+            double[] rest = new double[n];
+            double[] Of(int q, int i) { return dof[i] < 0 ? rest : rel[q][dof[i]]; }
+            var r = new Response { Step = dt, Time = h.Time.ToArray(), Ground = ag };
+            r.Node = new[]
+            {
+                Enumerable.Range(0, nn).Select(i => Of(0, i).Select((u, s) => u + dg[s]).ToArray()).ToArray(),
+                Enumerable.Range(0, nn).Select(i => Of(0, i)).ToArray(),
+                Enumerable.Range(0, nn).Select(i => Of(1, i).Select((v, s) => v + vg[s]).ToArray()).ToArray(),
+                Enumerable.Range(0, nn).Select(i => Of(2, i).Select((a, s) => a + ag[s]).ToArray()).ToArray(),
+            };
+            double[][] u = r.Node[RelDisp], v = r.Node[Vel];
+            r.Ele = new[]
+            {
+                m_elements.Select(e => Enumerable.Range(0, n).Select(s =>
+                    e.Stiffness * (u[e.J][s] - u[e.I][s]) + e.Damping * (v[e.J][s] - v[e.I][s])).ToArray()).ToArray(),
+                m_elements.Select(e => Enumerable.Range(0, n).Select(s =>
+                    (u[e.J][s] - u[e.I][s]) / Math.Abs(m_nodes[e.J].Z - m_nodes[e.I].Z)).ToArray()).ToArray(),
+            };
+            return r;
+        }
+
+        // Newmark's average acceleration method (gamma 1/2, beta 1/4) for M u'' + C u' + K u = -M ag,
+        // from rest, with M diagonal: the displacements, velocities and accelerations, [0, 1, 2][dof][step].
+        private static double[][][] Newmark(double[] m, double[,] c, double[,] k, double[] ag, double dt)
+        {
+            int nf = m.Length, n = ag.Length;
+            double[][][] res = Enumerable.Range(0, 3).Select(q => Enumerable.Range(0, nf).Select(i => new double[n]).ToArray()).ToArray();
+            if (nf == 0) return res;
+            var M = Matrix<double>.Build.DiagonalOfDiagonalArray(m);
+            var C = Matrix<double>.Build.DenseOfArray(c);
+            var factor = (Matrix<double>.Build.DenseOfArray(k) + C * (2 / dt) + M * (4 / (dt * dt))).Cholesky();
+            var ones = Vector<double>.Build.Dense(nf, 1);
+            Vector<double> u = Vector<double>.Build.Dense(nf), v = u, a = ones * -ag[0];
+            for (int s = 0; s < n; s++)
+            {
+                if (s > 0)
+                {
+                    var next = factor.Solve(M * (u * (4 / (dt * dt)) + v * (4 / dt) + a - ones * ag[s]) + C * (u * (2 / dt) + v));
+                    a = (next - u) * (4 / (dt * dt)) - v * (4 / dt) - a;
+                    v = (next - u) * (2 / dt) - v;
+                    u = next;
+                }
+                for (int i = 0; i < nf; i++)
+                {
+                    res[0][i][s] = u[i];
+                    res[1][i][s] = v[i];
+                    res[2][i][s] = a[i];
+                }
+            }
+            return res;
+        }
         #endregion
 
         #region Spectra and exports
@@ -246,6 +418,11 @@ namespace siren
         private int FindNode(int number)
         {
             return m_nodes == null ? -1 : m_nodes.FindIndex(n => n.Number == number);
+        }
+
+        private int FindElement(int number)
+        {
+            return m_elements == null ? -1 : m_elements.FindIndex(e => e.Number == number);
         }
 
         private int Level(int node)
