@@ -1,6 +1,8 @@
 // Opens the model given first (its nodes numbered 1, 2, ...), reads the CSV time history given
-// second, prints what they hold, and analyses the model under that history.
+// second, prints what they hold, analyses the model under that history, and gives the top node's
+// acceleration response and history.
 using System;
+using System.IO;
 using SirenNet;
 
 var siren = new Siren();
@@ -26,4 +28,13 @@ for (int node = 1; node <= siren.NumNodes(); node++)
     siren.GetMaxNodalAccel(node, ref accTime, ref acc);
     Console.WriteLine($"node {node}: largest displacement {disp:G4} at {dispTime} s, acceleration {acc:G4} at {accTime} s");
 }
+int top = 1;
+for (int node = 2; node <= siren.NumNodes(); node++)
+    if (siren.NodeLevel(node) > siren.NodeLevel(top)) top = node;
+double period = 0;
+double peak = siren.NodeAccRS(1, ref period);
+Console.WriteLine($"top node {top}: peak absolute acceleration response {peak:G4} at a period of {period:G3} s");
+string path = Path.Combine(Path.GetTempPath(), "top-acceleration.csv");
+if (siren.ExportCSV(path, 2, top) == 0)
+    Console.WriteLine($"top node {top}: acceleration history written to {path}");
 return 0;

@@ -1,6 +1,7 @@
 // A stand-in for siren.SirenCom, the COM class of the analysis engine: the engine is a separate
-// unmanaged program that these machines lack. It keeps the model and its time histories in
-// memory, with the results of the last analysis, and does the engine's work in a small, plain way. README.md gives its file formats.
+// unmanaged program that these machines lack. It keeps the model, its time histories, the last
+// analysis and the spectra in memory, and does the engine's work in a small, plain way.
+// README.md gives its file formats.
 // Statuses: 0 for success, a negative number for failure.
 using System;
 using System.Collections.Generic;
@@ -33,6 +34,11 @@ namespace siren
         // The value of largest magnitude and its time, [quantity][node or element], across every
         // analysis since the model was opened; null before the first.
         private (double Time, double Value)[][] m_nodeMax, m_eleMax;
+        // Spectra by slot, each with its type and a value for each of Periods: 70, evenly spaced on
+        // a log scale from 0.02 s to 5 s.
+        private readonly Dictionary<int, (int Type, double[] Values)> m_accSpectra = new(), m_genericSpectra = new(), m_ratios = new();
+        private static readonly double[] Periods = Enumerable.Range(0, 70).Select(i => 0.02 * Math.Pow(5 / 0.02, i / 69.0)).ToArray();
+        private static readonly string[] Types = { "ARS", "RRV", "RRD", "PSV", "SD", "SV", "SA" };
 
         #region Model file
         public int Open(string path)
@@ -123,15 +129,7 @@ namespace siren
                 lines.AddRange(m_nodes.Select((n, i) => Invariant(
                     $"result {n.Number} {m_last.Time[s]} {q[Disp][i][s]} {q[RelDisp][i][s]} {q[Vel][i][s]} {q[Acc][i][s]}")));
             }
-            try
-            {
-                File.WriteAllLines(path, lines);
-            }
-            catch (Exception e) when (Bad(e))
-            {
-                return -1;
-            }
-            return 0;
+            return WriteLines(path, lines);
         }
 
         // The engine asks whether to save in its own window; the stand-in has none and doesn't ask.
@@ -144,6 +142,9 @@ namespace siren
             m_hists = new List<History>();
             m_last = null;
             m_nodeMax = m_eleMax = null;
+            m_accSpectra.Clear();
+            m_genericSpectra.Clear();
+            m_ratios.Clear();
             return status;
         }
 
@@ -358,6 +359,7 @@ namespace siren
                 Enumerable.Range(0, nn).Select(i => Of(1, i).Select((v, s) => v + vg[s]).ToArray()).ToArray(),
                 Enumerable.Range(0, nn).Select(i => Of(2, i).Select((a, s) => a + ag[s]).ToArray()).ToArray(),
             };
+            // Between two nodes, the absolute velocities differ as the relative ones do.
             double[][] u = r.Node[RelDisp], v = r.Node[Vel];
             r.Ele = new[]
             {
@@ -402,16 +404,132 @@ namespace siren
         #endregion
 
         #region Spectra and exports
-        public int GenAbsAccRS(short slot, short hist, double damping) { return -1; }
-        public int GetAbsAccRSPoint(short slot, out double period, out double value) { period = value = 0; return -1; }
-        public int GenGenericRS(short slot, short hist, short type, double damping) { return -1; }
-        public int GetGenericRSPoint(short point, short type, out double period, out double value) { period = value = 0; return -1; }
-        public int GenSpecRatio(short slot, short hist, double damping) { return -1; }
-        public int GetNodePeriodSR(short slot, out double period, out double value) { period = value = 0; return -1; }
-        public int CalcNLPOAmpFactor(out double factor) { factor = 0; return -1; }
-        public int ExportCSV(string path, short type, short node) { return -1; }
-        public int ExportCSVSpecRatio(string path, short node, short hist, double damping) { return -1; }
-        public int ExportCSVResponseSpec(string path, short node, short hist, short type, double damping) { return -1; }
+        // The Gen... members take the damping in percent, the exports as a fraction.
+        public int GenAbsAccRS(short slot, short hist, double damping)
+        {
+            return Store(m_accSpectra, slot, 0, NodeSpectrum(TopNode(), hist, 0, damping / 100));
+        }
+
+        public int GetAbsAccRSPoint(short slot, out double period, out double value)
+        {
+            return Peak(m_accSpectra, slot, out period, out value);
+        }
+
+        public int GenGenericRS(short slot, short hist, short type, double damping)
+        {
+            return Store(m_genericSpectra, slot, type, NodeSpectrum(TopNode(), hist, type, damping / 100));
+        }
+
+        // Point 0 to 69 of the spectrum in slot 1.
+        public int GetGenericRSPoint(short point, short type, out double period, out double value)
+        {
+            period = value = 0;
+            if (!m_genericSpectra.TryGetValue(1, out var spectrum) || spectrum.Type != type || point < 0 || point >= Periods.Length) return -1;
+            (period, value) = (Periods[point], spectrum.Values[point]);
+            return 0;
+        }
+
+        public int GenSpecRatio(short slot, short hist, double damping)
+        {
+            return Store(m_ratios, slot, 0, Ratio(TopNode(), hist, damping / 100));
+        }
+
+        public int GetNodePeriodSR(short slot, out double period, out double value)
+        {
+            return Peak(m_ratios, slot, out period, out value);
+        }
+
+        // The top node's peak absolute acceleration over the peak ground acceleration, in the last analysis.
+        public int CalcNLPOAmpFactor(out double factor)
+        {
+            int top = TopNode();
+            factor = m_last == null || top < 0 ? 0 : m_last.Node[Acc][top].Max(Math.Abs) / m_last.Ground.Max(Math.Abs);
+            return m_last == null || top < 0 ? -1 : 0;
+        }
+
+        public int ExportCSV(string path, short type, short node)
+        {
+            int i = FindNode(node);
+            if (m_last == null || i < 0 || type < 0 || type > 3) return -1;
+            double[] values = m_last.Node[new[] { RelDisp, Disp, Acc, Vel }[type]][i];
+            var lines = new List<string> { "time," + new[] { "relative displacement", "displacement", "acceleration", "velocity" }[type] };
+            for (int s = 0; s < values.Length; s += m_outputSteps) lines.Add(Invariant($"{m_last.Time[s]},{values[s]}"));
+            return WriteLines(path, lines);
+        }
+
+        public int ExportCSVSpecRatio(string path, short node, short hist, double damping)
+        {
+            return Export(path, "ratio", Ratio(FindNode(node), hist, damping));
+        }
+
+        public int ExportCSVResponseSpec(string path, short node, short hist, short type, double damping)
+        {
+            double[] values = NodeSpectrum(FindNode(node), hist, type, damping);
+            return values == null ? -1 : Export(path, Types[type], values);
+        }
+
+        // The top node stands for the slab: the largest Z, the lowest number among equals; -1 with no model.
+        private int TopNode()
+        {
+            return m_nodes == null ? -1 : Enumerable.Range(0, m_nodes.Count)
+                .OrderByDescending(i => m_nodes[i].Z).ThenBy(i => m_nodes[i].Number).DefaultIfEmpty(-1).First();
+        }
+
+        // The spectrum of a type of the node's absolute acceleration under a history, computed as
+        // Analyse does without keeping its results; null for no model, an unknown node, history or type.
+        private double[] NodeSpectrum(int node, short hist, int type, double damping)
+        {
+            History h = Hist(hist);
+            if (node < 0 || h == null || type < 0 || type >= Types.Length) return null;
+            Response r = Integrate(h);
+            return Spectrum(r.Node[Acc][node], r.Step, type, damping);
+        }
+
+        // The node's ARS over the ARS of the ground motion, the history itself, period by period.
+        private double[] Ratio(int node, short hist, double damping)
+        {
+            double[] spectrum = NodeSpectrum(node, hist, 0, damping);
+            if (spectrum == null) return null;
+            History h = Hist(hist);
+            double[] ground = Spectrum(h.Value.ToArray(), h.Time[1] - h.Time[0], 0, damping);
+            return spectrum.Select((v, p) => v / ground[p]).ToArray();
+        }
+
+        // For each of Periods, a linear oscillator from rest under the base acceleration; u is its
+        // displacement relative to the base.
+        private static double[] Spectrum(double[] baseAcc, double dt, int type, double damping)
+        {
+            return Periods.Select(period =>
+            {
+                double w = 2 * Math.PI / period;
+                double[][][] r = Newmark(new[] { 1.0 }, new[,] { { 2 * damping * w } }, new[,] { { w * w } }, baseAcc, dt);
+                double u = r[0][0].Max(Math.Abs), v = r[1][0].Max(Math.Abs);
+                double a = r[2][0].Select((x, s) => Math.Abs(x + baseAcc[s])).Max();
+                return new[] { a, v, u, w * u, u, v, w * w * u }[type];
+            }).ToArray();
+        }
+
+        private static int Store(Dictionary<int, (int Type, double[] Values)> slots, short slot, int type, double[] values)
+        {
+            if (slot < 1 || values == null) return -1;
+            slots[slot] = (type, values);
+            return 0;
+        }
+
+        // The peak of the spectrum in a slot, and its period.
+        private static int Peak(Dictionary<int, (int Type, double[] Values)> slots, short slot, out double period, out double value)
+        {
+            period = value = 0;
+            if (!slots.TryGetValue(slot, out var spectrum)) return -1;
+            int p = Array.IndexOf(spectrum.Values, spectrum.Values.Max());
+            (period, value) = (Periods[p], spectrum.Values[p]);
+            return 0;
+        }
+
+        private static int Export(string path, string name, double[] values)
+        {
+            return values == null ? -1 : WriteLines(path, values.Select((v, p) => Invariant($"{Periods[p]},{v}")).Prepend("period," + name));
+        }
         #endregion
 
         #region Helpers
@@ -460,6 +578,19 @@ namespace siren
         private static bool Valid(History h)
         {
             return h.Time.Count >= 2 && h.Time.Zip(h.Time.Skip(1), (a, b) => a < b).All(x => x);
+        }
+
+        private static int WriteLines(string path, IEnumerable<string> lines)
+        {
+            try
+            {
+                File.WriteAllLines(path, lines);
+            }
+            catch (Exception e) when (Bad(e))
+            {
+                return -1;
+            }
+            return 0;
         }
 
         // The failures of reading or writing a file, or of a number in it.
