@@ -189,7 +189,7 @@ namespace SirenNet
         /// </summary>
         /// <param name="iHist">Time history index, (1, 2, 3, ...)</param>
         /// <param name="dPeriod">Pass blank reference to get period of the PAA in Seconds</param>
-        /// <returns>Returns the PAA value</returns>
+        /// <returns>Returns the PAA value, or NaN if the spectrum could not be generated</returns>
         public double NodeAccRS(int iHist, ref double dPeriod)
         {
             // The engine receives damping as 5.0 here. The export methods below pass the caller's
@@ -197,9 +197,10 @@ namespace SirenNet
             // convention, not this one.
             double dDamp = 5.0;
             // The spectrum always goes into slot 1, which overwrites whatever a previous
-            // GenerateAbsAccRS or NodeAccRS call stored there. The return code is ignored, so a
-            // failed generation still goes on to read slot 1.
-            m_siren.GenAbsAccRS(1, (short)iHist, dDamp);
+            // GenerateAbsAccRS or NodeAccRS call stored there. A failed generation returns NaN
+            // rather than the stale value in slot 1.
+            if (m_siren.GenAbsAccRS(1, (short)iHist, dDamp) < 0)
+                return double.NaN;
             double dMax;
             // Reading point 1 right after generation gives the caller the peak value, and its
             // period through dPeriod.
@@ -251,7 +252,7 @@ namespace SirenNet
         /// <param name="iType">Response spectrum type (0 = ARS, 1 = RRV, 2 = RRD, 3 = PSV?, 4 = SD, 5 = SV?, 6 = SA)</param>
         /// <param name="dPeriod">Pass empty array to be filled with periods</param>
         /// <param name="dValue">Pass empty array to be filled with associated values</param>
-        /// <returns>Returns 0</returns>
+        /// <returns>Returns 0, or a negative value if the spectrum could not be generated</returns>
         public double GenericRS(int iIndex, int iHist, int iType, ref double[] dPeriod, ref double[] dValue)
         {
             double dMaximum = 0.0;
@@ -262,8 +263,10 @@ namespace SirenNet
             dPeriod = new double[70];
             dValue = new double[70];
             // The spectrum is always stored at slot 1, whatever iIndex the caller gives. Any
-            // spectrum already held in slot 1 is overwritten by this call.
-            m_siren.GenGenericRS(1, (short)iHist, (short)iType, dDamp);
+            // spectrum already held in slot 1 is overwritten by this call. If generation fails, the
+            // arrays are not filled from slot 1.
+            if (m_siren.GenGenericRS(1, (short)iHist, (short)iType, dDamp) < 0)
+                return -1.0;
             // The point indices sent to the engine run from 0 to 69, zero-based. This differs from
             // the one-based time history and time point indices used elsewhere in this class.
             for (int i = 0; i < 70; i++)
@@ -272,7 +275,7 @@ namespace SirenNet
                 // matches the spectrum just built in slot 1.
                 m_siren.GetGenericRSPoint((short)i, (short)iType, out  dPeriod[i], out dValue[i]);
             }
-            // dMaximum is never assigned after its declaration, so this method always returns 0.0.
+            // dMaximum is never assigned after its declaration, so a success always returns 0.0.
             return dMaximum;
         }
         /// <summary>
@@ -323,13 +326,14 @@ namespace SirenNet
         /// </summary>
         /// <param name="iHist">Time history index, (1, 2, 3, ...)</param>
         /// <param name="dPeriod">Overwritten locally; the period is not returned to the caller</param>
-        /// <returns>Returns spectral ratio at index 1</returns>
+        /// <returns>Returns spectral ratio at index 1, or NaN if it could not be generated</returns>
         public double NodeSpecRatio(int iHist, double dPeriod)
         {
             double dDamp = 5.0;
             // This regenerates slot 1 on every call, so any spectral ratio produced earlier by
-            // GenerateNodeSpecRatio is replaced. The return code is not checked.
-            m_siren.GenSpecRatio(1, (short)iHist, dDamp);
+            // GenerateNodeSpecRatio is replaced. A failed generation returns NaN.
+            if (m_siren.GenSpecRatio(1, (short)iHist, dDamp) < 0)
+                return double.NaN;
             double dMax;
             // dPeriod is a by-value parameter, so the period written here stays inside this
             // method.
@@ -405,13 +409,14 @@ namespace SirenNet
         /// </summary>
         /// <param name="iNode">Siren user (not ID!) defined node number in Siren model</param>
         /// <param name="iTimePt">Data index (1, 2, 3 ...)</param>
-        /// <returns>Return nodal relative displacement value at time point</returns>
+        /// <returns>Return nodal relative displacement value at time point, or NaN if the lookup fails</returns>
         public double NodeRelDisp(int iNode, int iTimePt)
         {
             double dDisp = 0.0;
-            // Only the node number is narrowed to short; iTimePt goes through as an int. The
-            // engine's return code is discarded, so a failed lookup returns the initial 0.0.
-            m_siren.GetNodeTimeRDisp((short)iNode, iTimePt, out dDisp);
+            // Only the node number is narrowed to short; iTimePt goes through as an int. A failed
+            // lookup returns NaN.
+            if (m_siren.GetNodeTimeRDisp((short)iNode, iTimePt, out dDisp) < 0)
+                return double.NaN;
             return dDisp;
         }
      
@@ -434,13 +439,13 @@ namespace SirenNet
         /// </summary>
         /// <param name="iNode">Siren user (not ID!) defined node number in Siren model</param>
         /// <param name="iTimePt">Data index (1, 2, 3 ...)</param>
-        /// <returns>Return nodal displacement value at time point</returns>
+        /// <returns>Return nodal displacement value at time point, or NaN if the lookup fails</returns>
         public double NodeDisp(int iNode, int iTimePt)
         {
             double dDisp = 0.0;
-            // The return code is discarded, so on failure the caller receives the initial 0.0,
-            // which looks like a real zero displacement.
-            m_siren.GetNodeTimeDisp((short)iNode, iTimePt, out dDisp);
+            // A failed lookup returns NaN, which can't be taken for a real zero displacement.
+            if (m_siren.GetNodeTimeDisp((short)iNode, iTimePt, out dDisp) < 0)
+                return double.NaN;
             return dDisp;
         }
         /// <summary>
@@ -459,12 +464,13 @@ namespace SirenNet
         /// </summary>
         /// <param name="iNode">Siren user (not ID!) defined node number in Siren model</param>
         /// <param name="iTimePt">Data index (1, 2, 3 ...)</param>
-        /// <returns>Return nodal acceleration value at time point</returns>
+        /// <returns>Return nodal acceleration value at time point, or NaN if the lookup fails</returns>
         public double NodeAcceleration(int iNode, int iTimePt)
         {
             double dAccel = 0.0;
-            // The return code is discarded, so a failed read shows up as an acceleration of 0.0.
-            m_siren.GetNodeTimeAcc((short)iNode, iTimePt, out dAccel);
+            // A failed read returns NaN rather than an acceleration of 0.0.
+            if (m_siren.GetNodeTimeAcc((short)iNode, iTimePt, out dAccel) < 0)
+                return double.NaN;
             return dAccel;
         }
         /// <summary>
@@ -483,12 +489,13 @@ namespace SirenNet
         /// </summary>
         /// <param name="iNode">Siren user (not ID!) defined node number in Siren model</param>
         /// <param name="iTimePt">Data index (1, 2, 3 ...)</param>
-        /// <returns>Return nodal velocity value at time point</returns>
+        /// <returns>Return nodal velocity value at time point, or NaN if the lookup fails</returns>
         public double NodeVelocity(int iNode, int iTimePt)
         {
             double dVel = 0.0;
-            // The return code is discarded, so a failed read shows up as a velocity of 0.0.
-            m_siren.GetNodeTimeVel((short)iNode, iTimePt, out dVel);
+            // A failed read returns NaN rather than a velocity of 0.0.
+            if (m_siren.GetNodeTimeVel((short)iNode, iTimePt, out dVel) < 0)
+                return double.NaN;
             return dVel;
         }
         /// <summary>

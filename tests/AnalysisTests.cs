@@ -106,23 +106,23 @@ namespace SirenNet.Tests
             siren.Open(Write("model.txt", Oscillator));
             Assert.True(siren.Analyse(1) < 0);
             double time = 0, value = 0, level = 0;
-            Assert.Equal(0, siren.NodeDisp(2, 1));
+            Assert.Equal(double.NaN, siren.NodeDisp(2, 1));
             Assert.True(siren.GetMaxNodalDisp(2, ref time, ref value) < 0);
             Assert.True(siren.MaxEleStress(7, ref time, ref value, ref level) < 0);
             Assert.True(siren.GetTimeforResultPoint(1) < 0);
 
             siren = Analysed();
             Assert.True(siren.Analyse(2) < 0);
-            Assert.Equal(0, siren.NodeDisp(9, 1));
-            Assert.Equal(0, siren.NodeAcceleration(2, 22));
-            Assert.Equal(0, siren.NodeVelocity(2, 0));
+            Assert.Equal(double.NaN, siren.NodeDisp(9, 1));
+            Assert.Equal(double.NaN, siren.NodeAcceleration(2, 22));
+            Assert.Equal(double.NaN, siren.NodeVelocity(2, 0));
             Assert.Equal(0, siren.StressatTimePoint(9, 1, ref value));
             Assert.Equal(0, siren.StrainatTimePoint(7, 22, ref value));
             Assert.True(siren.GetMaxNodalVelocity(9, ref time, ref value) < 0);
             Assert.True(siren.MaxEleStrain(9, ref time, ref value, ref level) < 0);
             siren.Open(Path.Combine(Dir, "model.txt"));
             Assert.True(siren.GetMaxNodalRelDisp(2, ref time, ref value) < 0);
-            Assert.Equal(0, siren.NodeRelDisp(2, 1));
+            Assert.Equal(double.NaN, siren.NodeRelDisp(2, 1));
         }
     }
 }

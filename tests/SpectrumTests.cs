@@ -31,6 +31,7 @@ namespace SirenNet.Tests
             double nodePeriod = 0;
             Assert.Equal(value, siren.NodeAccRS(1, ref nodePeriod));
             Assert.Equal(period, nodePeriod);
+            Assert.Equal(double.NaN, siren.NodeAccRS(2, ref nodePeriod));
 
             // A stiff oscillator follows the slab: the shortest period gives its peak acceleration.
             siren.Analyse(1);
@@ -64,6 +65,8 @@ namespace SirenNet.Tests
             Assert.Equal(2 * Math.PI / period * sd[40], psv, 12);
             Assert.InRange(sv[40] / psv, 0.9, 1.1);
             Assert.True(siren.GetGenericRSPoint(40, 4, ref period, ref psv) < 0);
+            Assert.True(siren.GenericRS(1, 2, 4, ref periods, ref sd) < 0);
+            Assert.Equal(new double[70], sd);
         }
 
         [Fact]
@@ -76,6 +79,7 @@ namespace SirenNet.Tests
             Assert.InRange(period, 0.19, 0.21);
             Assert.True(ratio > 1.5);
             Assert.Equal(ratio, siren.NodeSpecRatio(1, 0));
+            Assert.Equal(double.NaN, siren.NodeSpecRatio(2, 0));
         }
 
         [Fact]
