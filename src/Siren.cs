@@ -255,7 +255,6 @@ namespace SirenNet
         /// <returns>Returns 0, or a negative value if the spectrum could not be generated</returns>
         public double GenericRS(int iIndex, int iHist, int iType, ref double[] dPeriod, ref double[] dValue)
         {
-            double dMaximum = 0.0;
             double dDamp = 5.0;
             // Both arrays are always replaced with new 70-element arrays, so any array the caller
             // passes in is thrown away. Callers get exactly 70 period/value pairs, whatever the
@@ -275,8 +274,7 @@ namespace SirenNet
                 // matches the spectrum just built in slot 1.
                 m_siren.GetGenericRSPoint((short)i, (short)iType, out  dPeriod[i], out dValue[i]);
             }
-            // dMaximum is never assigned after its declaration, so a success always returns 0.0.
-            return dMaximum;
+            return 0.0;
         }
         /// <summary>
         /// Generate a spectral response based on the given type (ARS (absolute acceleration),
